@@ -134,7 +134,10 @@ public class PlayersController : MonoBehaviour
             // Reset every frame so releasing both keys stops the player. D is checked after A, so
             // holding both moves right.
             moveInputL = 0;
-            HandleDynamicJump(pL_JumpButton, ref isJumpingL, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
+            if (SaltoCaricato)
+                HandleChargedJumpJump(pL_JumpButton, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
+            else
+                HandleDynamicJump(pL_JumpButton, ref isJumpingL, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
             if (Input.GetKey(KeyCode.A))
             {
                 moveInputL = -1;
@@ -166,7 +169,10 @@ public class PlayersController : MonoBehaviour
         if (!isRStunned)
         {
             moveInputR = 0;
-            HandleDynamicJump(pR_JumpButton, ref isJumpingR, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
+            if (SaltoCaricato)
+                HandleChargedJumpJump(pR_JumpButton, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
+            else
+                HandleDynamicJump(pR_JumpButton, ref isJumpingR, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
 
             if (Input.GetKey(KeyCode.LeftArrow))
             {
