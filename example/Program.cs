@@ -36,11 +36,7 @@ while (!Engine.quit && (line = Console.ReadLine()) != null)
                 Engine.SendMessage(Find(words[1]), words[2], words.Skip(3).Select(w => float.TryParse(w, CultureInfo.InvariantCulture, out var n)
                     ? (object)n : Find(w).GetComponents<MonoBehaviour>().First()).ToArray());
                 break;
-            case "slide":
-                Find(words[1]).GetComponent<Slider>().value = Number(words[2]);
-                var (target, method) = Scenes.SliderEvents[words[1]];
-                Engine.SendMessage(Find(target), method);
-                break;
+            case "slide": Scenes.Slide(words[1], Number(words[2])); break;
             case "set": Set(Find(words[1]), words[2], words[3]); break;
             case "show": Show(); break;
             default: Console.WriteLine("commands: wait S, press K, release K, tap K, send OBJECT METHOD [N|OBJECT], slide SLIDER V, set OBJECT FIELD V, show"); break;
@@ -81,12 +77,14 @@ static void Show()
         var slider = g.GetComponent<Slider>();
         var sprite = g.GetComponent<SpriteRenderer>();
         var particles = g.GetComponent<ParticleSystem>();
+        var animator = g.GetComponent<Animator>();
         float angle = g.transform.rotation.zAngle;
         Console.WriteLine(new string(' ', 2 * depth) + g.name + " " + g.transform.position
             + (text != null ? $" \"{text}\"" : "")
             + (slider != null ? FormattableString.Invariant($" [{slider.value:0.##}]") : "")
             + (sprite != null && !sprite.enabled ? " (hidden)" : "")
             + (Math.Abs(angle) > 0.5f ? FormattableString.Invariant($" turned {angle:0}°") : "")
-            + (particles != null && particles.emission.rateOverTime.constant > 0 ? FormattableString.Invariant($" blowing {particles.emission.rateOverTime.constant:0}/s") : ""));
+            + (particles != null && particles.emission.rateOverTime.constant > 0 ? FormattableString.Invariant($" blowing {particles.emission.rateOverTime.constant:0}/s") : "")
+            + (animator != null ? FormattableString.Invariant($" animation {animator.state ?? "Idle"}, Speed {animator.GetFloat("Speed"):0.#}{(animator.GetBool("IsJumping") ? ", IsJumping" : "")}") : ""));
     }
 }

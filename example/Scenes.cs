@@ -9,11 +9,19 @@ using UnityEngine.UI;
 public static class Scenes
 {
     // What each slider's On Value Changed event calls: the object and the method.
-    public static readonly Dictionary<string, (string target, string method)> SliderEvents = new()
+    static readonly Dictionary<string, (string target, string method)> SliderEvents = new()
     {
         ["MusicSlider"] = ("Settings", "SetMusicVolume"),
         ["SFXSlider"] = ("Settings", "SetSFXVolume"),
     };
+
+    // Drags a slider: sets its value and runs what the scene wires to it.
+    public static void Slide(string slider, float value)
+    {
+        var (target, method) = SliderEvents[slider];
+        GameObject.Find(slider).GetComponent<Slider>().value = value;
+        Engine.SendMessage(GameObject.Find(target), method);
+    }
 
     public static void Register()
     {

@@ -78,15 +78,10 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         float rate, lifetime = 5;
-        public bool isPlaying { get; private set; }
         public EmissionModule emission => new EmissionModule { system = this };
         public MainModule main => new MainModule { system = this };
 
-        public void Play()
-        {
-            isPlaying = true;
-            Console.WriteLine($"particles: {name} plays");
-        }
+        public void Play() => Console.WriteLine($"particles: {name} plays");
 
         // The modules write through to their system.
         public struct EmissionModule

@@ -11,7 +11,7 @@ namespace UnityEngine
     public static class Engine
     {
         public const float FrameTime = 0.02f;
-        public static int frameCount { get; private set; }
+        static int frameCount;
         public static bool quit { get; internal set; }
 
         static readonly Dictionary<string, (string name, Action setup)> scenes = new Dictionary<string, (string, Action)>(StringComparer.OrdinalIgnoreCase);

@@ -24,8 +24,8 @@ public class JobTests : Play
     [Fact]
     public void SlidersSetTheMixerAndTheNextStartLoadsThem()
     {
-        Slide("MusicSlider", 0.5f);
-        Slide("SFXSlider", 0.1f);
+        Scenes.Slide("MusicSlider", 0.5f);
+        Scenes.Slide("SFXSlider", 0.1f);
         Assert.Contains("mixer: music = -6.02 dB", Heard());
         Open("MainMenuScene");
         Assert.Equal(0.5f, Find("MusicSlider").GetComponent<Slider>().value);

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -65,13 +64,6 @@ public abstract class Play : IDisposable
     protected static void Send(string name, string method, params object[] args) => Engine.SendMessage(Find(name), method, args);
     protected static GameObject Drop(GameObject prefab, float x, float y) => UnityEngine.Object.Instantiate(prefab, new Vector3(x, y, 0), Quaternion.identity);
     protected static float Number(string pattern, string text) => float.Parse(Regex.Match(text, pattern).Groups[1].Value, CultureInfo.InvariantCulture);
-
-    protected static void Slide(string slider, float value)
-    {
-        Find(slider).GetComponent<Slider>().value = value;
-        var (target, method) = Scenes.SliderEvents[slider];
-        Send(target, method);
-    }
 
     protected static void Tap(KeyCode key)
     {
