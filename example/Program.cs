@@ -21,12 +21,12 @@ while (!Engine.quit && (line = Console.ReadLine()) != null)
         switch (words[0])
         {
             case "wait": Engine.Run(Number(words[1])); break;
-            case "press": Input.Press(Enum.Parse<KeyCode>(words[1], true)); break;
-            case "release": Input.Release(Enum.Parse<KeyCode>(words[1], true)); break;
+            case "press": Input.Press(Key(words[1])); break;
+            case "release": Input.Release(Key(words[1])); break;
             case "tap":
-                Input.Press(Enum.Parse<KeyCode>(words[1], true));
+                Input.Press(Key(words[1]));
                 Engine.Frame();
-                Input.Release(Enum.Parse<KeyCode>(words[1], true));
+                Input.Release(Key(words[1]));
                 Engine.Frame();
                 break;
             case "send":
@@ -49,6 +49,8 @@ while (!Engine.quit && (line = Console.ReadLine()) != null)
 }
 
 static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);
 
 static GameObject Find(string name) => GameObject.Find(name) ?? throw new ArgumentException($"no active object named {name}");
 
