@@ -228,17 +228,16 @@ namespace UnityEngine
         {
             var live = SceneObjects().Where(g => g.activeInHierarchy).ToList();
             var colliders = live.SelectMany(g => g.components.OfType<Collider2D>()).ToList();
-            var ground = colliders.Where(c => !c.isTrigger && c.attachedRigidbody is null).ToList();
+            var ground = colliders.Where(c => !c.isTrigger && c.attachedRigidbody is null).Select(c => c.Box()).ToList();
             foreach (var rb in live.SelectMany(g => g.components.OfType<Rigidbody2D>()))
             {
                 rb.velocity = (rb.velocity + gravity * rb.gravityScale * dt) * (1 / (1 + rb.drag * dt));
                 rb.transform.position += (Vector3)(rb.velocity * dt);
                 var own = rb.GetComponent<Collider2D>();
                 if (own is null || own.isTrigger) continue;
-                foreach (var floor in ground)
+                foreach (var (fmin, fmax) in ground)
                 {
                     var (min, max) = own.Box();
-                    var (fmin, fmax) = floor.Box();
                     if (min.x < fmax.x && max.x > fmin.x && min.y < fmax.y && max.y > fmin.y)
                     {
                         rb.transform.position += new Vector3(0, fmax.y - min.y, 0);
@@ -248,14 +247,13 @@ namespace UnityEngine
             }
             const float touch = 1e-4f;
             var now = new HashSet<(Collider2D, Collider2D)>();
-            for (int i = 0; i < colliders.Count; i++)
-                for (int j = i + 1; j < colliders.Count; j++)
+            var shapes = colliders.Select(c => (collider: c, body: c.attachedRigidbody, box: c.Box())).ToList();
+            for (int i = 0; i < shapes.Count; i++)
+                for (int j = i + 1; j < shapes.Count; j++)
                 {
-                    Collider2D a = colliders[i], b = colliders[j];
-                    var ra = a.attachedRigidbody;
-                    if (ra is null && b.attachedRigidbody is null || ra == b.attachedRigidbody) continue;
-                    var (amin, amax) = a.Box();
-                    var (bmin, bmax) = b.Box();
+                    var (a, ra, (amin, amax)) = shapes[i];
+                    var (b, rb, (bmin, bmax)) = shapes[j];
+                    if (ra is null && rb is null || ra == rb) continue;
                     if (amin.x <= bmax.x + touch && amax.x >= bmin.x - touch && amin.y <= bmax.y + touch && amax.y >= bmin.y - touch)
                         now.Add(a.id < b.id ? (a, b) : (b, a));
                 }

@@ -148,8 +148,6 @@ public class JobTests : Play
         return top - start;
     }
 
-    static T Script<T>() => Engine.SceneObjects().Select(g => g.GetComponent<T>()).First(s => s != null);
-
     [Fact]
     public void FansOpenForAWhileAndPushBubblesAlongTheirDirection()
     {

@@ -56,7 +56,8 @@ public abstract class Play : IDisposable
         Engine.Frame();
     }
 
-    protected static BubbleSpawner Spawner => Engine.SceneObjects().Select(g => g.GetComponent<BubbleSpawner>()).First(s => s != null);
+    protected static T Script<T>() => Engine.SceneObjects().Select(g => g.GetComponent<T>()).First(s => s != null);
+    protected static BubbleSpawner Spawner => Script<BubbleSpawner>();
     protected static GameObject Find(string name) => GameObject.Find(name);
     protected static string Text(string name) => Find(name).GetComponent<TextMeshProUGUI>().text;
     protected static Vector3 Position(string name) => Find(name).transform.position;
