@@ -43,6 +43,7 @@ public class PlayersController : MonoBehaviour
     private bool isJumpingL;
 
     private bool isLStunned;
+    private int stunCountL;
     public GameObject stunBubbleL;
 
     [Space] private CollisionDetector collisionL;
@@ -62,6 +63,7 @@ public class PlayersController : MonoBehaviour
     public bool isJumpingR;
 
     private bool isRStunned;
+    private int stunCountR;
     public GameObject stunBubbleR;
 
     private CollisionDetector collisionR;
@@ -131,19 +133,19 @@ public class PlayersController : MonoBehaviour
     {
         if (!isLStunned)
         {
-            // Reset every frame so releasing both keys stops the player. D is checked after A, so
-            // holding both moves right.
+            // Reset every frame so releasing both keys stops the player. pL_goRight is checked
+            // after pL_goLeft, so holding both moves right.
             moveInputL = 0;
             if (SaltoCaricato)
                 HandleChargedJumpJump(pL_JumpButton, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
             else
                 HandleDynamicJump(pL_JumpButton, ref isJumpingL, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
-            if (Input.GetKey(KeyCode.A))
+            if (Input.GetKey(pL_goLeft))
             {
                 moveInputL = -1;
             }
 
-            if (Input.GetKey(KeyCode.D))
+            if (Input.GetKey(pL_goRight))
             {
                 moveInputL = 1;
             }
@@ -174,13 +176,13 @@ public class PlayersController : MonoBehaviour
             else
                 HandleDynamicJump(pR_JumpButton, ref isJumpingR, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
 
-            if (Input.GetKey(KeyCode.LeftArrow))
+            if (Input.GetKey(pR_goLeft))
             {
                 moveInputR = -1;
             }
 
-            // RightArrow is checked last, so it wins when both arrows are held.
-            if (Input.GetKey(KeyCode.RightArrow))
+            // pR_goRight is checked last, so it wins when both keys are held.
+            if (Input.GetKey(pR_goRight))
             {
                 moveInputR = 1;
             }
@@ -511,6 +513,7 @@ public class PlayersController : MonoBehaviour
         if (stunPlayerLeft)
         {
             isLStunned = true;
+            stunCountL++;
             stunBubbleL.SetActive(true);
 
             _rbLeft.velocity = new Vector3(0, 0, 0);
@@ -529,6 +532,7 @@ public class PlayersController : MonoBehaviour
         else
         {
             isRStunned = true;
+            stunCountR++;
             stunBubbleR.SetActive(true);
             _rbRight.velocity = new Vector3(0, 0, 0);
             Flicker[] Flickers = PlayerR.GetComponentsInChildren<Flicker>();
@@ -545,16 +549,16 @@ public class PlayersController : MonoBehaviour
         // Blocca per "duration" secondi
         yield return new WaitForSeconds(stunTime);
 
-        // Sblocca il movimento dopo la durata dello stun
+        // Sblocca il movimento quando finisce l'ultimo stun in corso
         if (stunPlayerLeft)
         {
-            isLStunned = false;
-            stunBubbleL.SetActive(false);
+            isLStunned = --stunCountL > 0;
+            stunBubbleL.SetActive(isLStunned);
         }
         else
         {
-            isRStunned = false;
-            stunBubbleR.SetActive(false);
+            isRStunned = --stunCountR > 0;
+            stunBubbleR.SetActive(isRStunned);
         }
     }
 }

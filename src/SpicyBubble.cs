@@ -80,6 +80,11 @@ public class SpicyBubble : MonoBehaviour
         if (collision.gameObject.CompareTag("PlayerRight"))
         {
             PlayersController.Instance.SpicyBubbleL();
+
+            Instantiate(pop, this.gameObject.transform.position, new Quaternion());
+
+            BubbleSpawner.instance.isSpicyOnTheScreen = false;
+            Destroy(gameObject);
         }
     }
 

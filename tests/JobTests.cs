@@ -249,7 +249,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void ASpicyBubbleOpensTheFansOfThePlayerOppositeWhereItLands()
+    public void ASpicyBubbleOpensTheFansOfThePlayerOppositeWhereItLandsOrWhomItTouches()
     {
         StartGame();
         Drop(Spawner.spicyBubblePrefab, 2, -4);
@@ -261,6 +261,11 @@ public class JobTests : Play
         Drop(Spawner.spicyBubblePrefab, -2, -4);
         Engine.Frame();
         Assert.Equal(10, Rate("PlayerRightFan1"));
+        var spicy = Drop(Spawner.spicyBubblePrefab, 5, -2.5f);
+        Engine.Run(0.1f);
+        Assert.True(spicy == null);
+        Assert.False(Spawner.isSpicyOnTheScreen);
+        Assert.Equal(10, Rate("PlayerLeftFan1"));
     }
 
     [Fact]
