@@ -80,11 +80,7 @@ public class SpicyBubble : MonoBehaviour
         if (collision.gameObject.CompareTag("PlayerRight"))
         {
             PlayersController.Instance.SpicyBubbleL();
-
-            Instantiate(pop, this.gameObject.transform.position, new Quaternion());
-
-            BubbleSpawner.instance.isSpicyOnTheScreen = false;
-            Destroy(gameObject);
+            PopSpicyBubble();
         }
     }
 
