@@ -137,7 +137,7 @@ public class PlayersController : MonoBehaviour
             // after pL_goLeft, so holding both moves right.
             moveInputL = 0;
             if (SaltoCaricato)
-                HandleChargedJumpJump(pL_JumpButton, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
+                HandleChargedJump(pL_JumpButton, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
             else
                 HandleDynamicJump(pL_JumpButton, ref isJumpingL, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
             if (Input.GetKey(pL_goLeft))
@@ -172,7 +172,7 @@ public class PlayersController : MonoBehaviour
         {
             moveInputR = 0;
             if (SaltoCaricato)
-                HandleChargedJumpJump(pR_JumpButton, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
+                HandleChargedJump(pR_JumpButton, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
             else
                 HandleDynamicJump(pR_JumpButton, ref isJumpingR, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
 
@@ -212,8 +212,8 @@ public class PlayersController : MonoBehaviour
 
     private void ChargedJump()
     {
-        HandleChargedJumpJump(pL_JumpButton, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
-        HandleChargedJumpJump(pR_JumpButton, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
+        HandleChargedJump(pL_JumpButton, ref jumpHoldTimeL, _rbLeft, collisionL, PlayerLFans);
+        HandleChargedJump(pR_JumpButton, ref jumpHoldTimeR, _rbRight, collisionR, PlayerRFans);
     }
 
     /// <summary>
@@ -229,7 +229,7 @@ public class PlayersController : MonoBehaviour
         return false;
     }
 
-    private void HandleChargedJumpJump(KeyCode jumpKey, ref float jumpHoldTime, Rigidbody2D rb,
+    private void HandleChargedJump(KeyCode jumpKey, ref float jumpHoldTime, Rigidbody2D rb,
         CollisionDetector collision, List<GameObject> fans)
     {
         // Aumenta la durata del salto mentre si tiene premuto
