@@ -518,14 +518,14 @@ public class PlayersController : MonoBehaviour
 
             _rbLeft.velocity = new Vector3(0, 0, 0);
             // Ottieni tutti i componenti Flicker nel player per lo stun
-            Flicker[] Flickers = PlayerL.GetComponentsInChildren<Flicker>();
+            Flicker[] flickers = PlayerL.GetComponentsInChildren<Flicker>();
 
             // Avvia l'effetto stunnedEffect su ciascun flickerable trovato
-            foreach (var Flicker in Flickers)
+            foreach (var flicker in flickers)
             {
-                if (Flicker != null)
+                if (flicker != null)
                 {
-                    Flicker.StartStunnedEffect(stunTime, flickerIntensity);
+                    flicker.StartStunnedEffect(stunTime, flickerIntensity);
                 }
             }
         }
@@ -535,13 +535,13 @@ public class PlayersController : MonoBehaviour
             stunCountR++;
             stunBubbleR.SetActive(true);
             _rbRight.velocity = new Vector3(0, 0, 0);
-            Flicker[] Flickers = PlayerR.GetComponentsInChildren<Flicker>();
+            Flicker[] flickers = PlayerR.GetComponentsInChildren<Flicker>();
 
-            foreach (var Flicker in Flickers)
+            foreach (var flicker in flickers)
             {
-                if (Flicker != null)
+                if (flicker != null)
                 {
-                    Flicker.StartStunnedEffect(stunTime, flickerIntensity);
+                    flicker.StartStunnedEffect(stunTime, flickerIntensity);
                 }
             }
         }
