@@ -87,9 +87,8 @@ public class BubbleSpawner : MonoBehaviour
                 }
                 else
                 {
-                    var temp = Instantiate(bubblePrefab, spawnPos, Quaternion.identity).GetComponent<Bubble>();
                     // Only normal bubbles add to the running total that caps spawning.
-                    totalInGameBubbleScore += temp.points;
+                    totalInGameBubbleScore += Instantiate(bubblePrefab, spawnPos, Quaternion.identity).GetComponent<Bubble>().points;
                 }
             }
             else if(GameManager.Instance == null)

@@ -390,13 +390,12 @@ public class PlayersController : MonoBehaviour
         // Velocity is overwritten every frame while the timer runs.
         int randomDir = Random.Range(0, 2) == 0 ? -1 : 1;
         int changes = Random.Range(8, 12);
-        float tempTimer = timer;
         
         for (int i = 0; i < changes; i++)
         {
-            while (tempTimer > 0)
+            while (timer > 0)
             {
-                tempTimer -= Time.deltaTime;
+                timer -= Time.deltaTime;
                 if (Random.Range(0, 100) < 10)
                 {
                     randomDir = randomDir == 1 ? -1 : 1;
