@@ -78,7 +78,7 @@ public class MicheleBolle : MonoBehaviour
         }
         if (collision.gameObject.CompareTag("PlayerRight"))
         {
-            PlayersController.Instance.MoveRandomly(!false);
+            PlayersController.Instance.MoveRandomly(true);
             AudioManager.instance.PlaySFXRight("MichaelBuble");
             PopBubble();
             BubbleSpawner.instance.RemoveMyBubblePoints(points);
