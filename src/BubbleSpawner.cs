@@ -28,7 +28,7 @@ public class BubbleSpawner : MonoBehaviour
     public float[] timeTresholds;
     public float[] TresholdsPoints;
     
-    int i = 0;
+    int thresholdIndex = 0;
 
     public bool gameOver;
     private float gameTime = 0;
@@ -108,16 +108,16 @@ public class BubbleSpawner : MonoBehaviour
 
     public bool IsTreshHoldRespected()
     {
-        // i advances at most one stage per call, and after the last threshold nothing spawns
-        // again. TresholdsPoints needs at least as many entries. Example: times {30, 60} with
-        // points {50, 100} spawn while the total is under 50 until 30 s, under 100 until 60 s,
-        // then never.
-        if (i >= timeTresholds.Length) return false;
-        if (gameTime > timeTresholds[i])
-            i++;
-        if (i >= timeTresholds.Length) return false;
+        // thresholdIndex advances at most one stage per call, and after the last threshold nothing
+        // spawns again. TresholdsPoints needs at least as many entries. Example: times {30, 60}
+        // with points {50, 100} spawn while the total is under 50 until 30 s, under 100 until
+        // 60 s, then never.
+        if (thresholdIndex >= timeTresholds.Length) return false;
+        if (gameTime > timeTresholds[thresholdIndex])
+            thresholdIndex++;
+        if (thresholdIndex >= timeTresholds.Length) return false;
 
-        return (gameTime < timeTresholds[i] && totalInGameBubbleScore < TresholdsPoints[i] && !gameOver);
+        return (gameTime < timeTresholds[thresholdIndex] && totalInGameBubbleScore < TresholdsPoints[thresholdIndex] && !gameOver);
     }
 
     public void StormBubble()
