@@ -108,14 +108,14 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    public void PlaySFX(AudioSource _audioSource, string name, float volume = 1)
+    public void PlaySFX(AudioSource audioSource, string name, float volume = 1)
     {
         Sound s = Array.Find(sfxSounds, x => x.name == name);
         if (s != null)
         {
             // Plays through the caller's source, so that source's position and settings apply
             // instead of the shared sfxSource.
-            _audioSource.PlayOneShot(s.clip, volume);
+            audioSource.PlayOneShot(s.clip, volume);
         }
     }
 
