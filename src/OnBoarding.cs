@@ -31,14 +31,14 @@ public class OnBoarding : MonoBehaviour
         {
             startGreen.SetActive(false);
             readyGreen.SetActive(true);
-            hasPressedS = true;
+            hasPressedDown = true;
         }
 
         if (Input.GetKeyDown("s"))
         {
             readyYellow.SetActive(true);
             startYellow.SetActive(false);
-            hasPressedDown = true;
+            hasPressedS = true;
         }
 
         if (hasPressedS && hasPressedDown)
