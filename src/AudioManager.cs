@@ -196,12 +196,12 @@ public class AudioManager : MonoBehaviour
 
     public void ToggleMusic()
     {
-        // Only sfxSource is toggled. The ambient, left and right sources keep their mute state.
         musicSource.mute = !musicSource.mute;
     }
 
     public void ToggleSFX()
     {
+        // Only sfxSource is toggled. The ambient, left and right sources keep their mute state.
         sfxSource.mute = !sfxSource.mute;
     }
 
